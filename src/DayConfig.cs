@@ -1,0 +1,10 @@
+using System;
+
+namespace Cores
+{
+    [Serializable]
+    public class DayConfig
+    {
+        public int day;
+    }
+}

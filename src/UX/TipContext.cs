@@ -1,0 +1,11 @@
+namespace UX
+{
+    public enum TipContext
+    {
+        Unknown,
+        ChoosePlaceToSummon,
+        ChooseHeroToFollow,
+        ChoosePlaceToBuild,
+        ChoosePlaceToMove
+    }
+}
