@@ -19,7 +19,7 @@ using UX;
 public static class Scene
 {
     /// <summary>The card buttons, one for each config entry.</summary>
-    public static readonly List<(Image button, Card card)> Cards = new();
+    private static readonly List<(Image button, Card card)> Cards = new();
 
     private static Image actions;
 

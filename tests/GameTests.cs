@@ -154,10 +154,14 @@ public class GameTests
         Run("mouse 1540 500", "down 0", "up 0");
         Assert.Equal(2, Selected.Count);
 
-        Run("wait 1");
         Click(-3, 0);
         Assert.Equal(new Vector3(8, 8, 1), ring.transform.localScale);
         Assert.Equal(new Vector3(2, 2, 1), minRing.transform.localScale);
+
+        Place(4, 3, -2);
+        Click(3, -2);
+        Assert.Equal(new Vector3(2, 2, 1), ring.transform.localScale);
+        Assert.False(minRing.gameObject.activeSelf);
 
         Click(5, 2);
         Assert.Empty(Selected);

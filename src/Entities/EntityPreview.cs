@@ -24,10 +24,13 @@ namespace Entities
 
         public bool AnyCollision => Physics2D.OverlapBox(transform.position, size, 0);
 
+        /// <summary>
+        /// A given position is the unit's origin.
+        /// </summary>
         public void PreviewFor(string id, Vector3? position, Action onReady)
         {
             gameObject.SetActive(true);
-            if (position.HasValue) transform.position = position.Value;
+            if (position.HasValue) transform.position = (Vector2)position.Value + offset;
             onReady?.Invoke();
         }
 
