@@ -153,7 +153,7 @@ namespace UnityEngine
             position = world;
         }
 
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+        public IEnumerator GetEnumerator() => children.GetEnumerator();
     }
 
     public record struct Vector2(float x, float y)

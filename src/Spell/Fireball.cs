@@ -28,6 +28,7 @@ namespace Spell
 
         public void StartCast()
         {
+            // Nothing to prepare: the fireball lands on FinishCast.
         }
 
         public void FinishCast(Vector2 point)
