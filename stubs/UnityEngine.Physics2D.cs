@@ -1,4 +1,5 @@
 // Stand-in for Unity's 2D physics: axis-aligned boxes, a point query and a box overlap query.
+using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
@@ -28,11 +29,16 @@ namespace UnityEngine
     /// <summary>Queries see only non-trigger colliders.</summary>
     public static class Physics2D
     {
+        private static IEnumerable<BoxCollider2D> Solid => Engine.Live<BoxCollider2D>().Where(c => !c.isTrigger);
+
         /// <summary>Only a zero direction is supported: the collider at the origin point.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) =>
-            new() { collider = Engine.Live<BoxCollider2D>().FirstOrDefault(c => !c.isTrigger && c.Bounds.Contains(origin)) };
+            new() { collider = Solid.FirstOrDefault(c => c.Bounds.Contains(origin)) };
 
-        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle) =>
-            Engine.Live<BoxCollider2D>().FirstOrDefault(c => !c.isTrigger && c.Bounds.Overlaps(BoxCollider2D.Box(point, size)));
+        public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle)
+        {
+            var box = BoxCollider2D.Box(point, size);
+            return Solid.FirstOrDefault(c => c.Bounds.Overlaps(box));
+        }
     }
 }

@@ -336,11 +336,12 @@ namespace UnityEngine
             {
                 var sprite = go.GetComponent<SpriteRenderer>();
                 var line = go.GetComponent<LineRenderer>();
+                if (line && !line.enabled) line = null;
                 var text = go.GetComponent<UI.Text>();
-                if (!sprite && !(line && line.enabled) && !text) continue;
+                if (!sprite && !line && !text) continue;
                 var shown = $"{go.name} at {(Vector2)go.transform.position} scale {(Vector2)go.transform.localScale}";
                 if (sprite) shown += $" {sprite.color}";
-                if (line && line.enabled)
+                if (line)
                     shown += " line " + string.Join(" ", Enumerable.Range(0, line.positionCount).Select(i => (Vector2)line.GetPosition(i)));
                 if (text) shown += $" \"{text.text}\"";
                 writer.WriteLine(shown);
