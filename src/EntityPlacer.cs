@@ -209,6 +209,8 @@ namespace Cores
             switch (InMode)
             {
                 case Mode.Place:
+                    // Kept apart, as a new action may start while the spawn is awaited.
+                    var card = CardToPlace;
                     // Only the last argument of the spawn call differs by type; it is true only
                     // for monsters.
                     if (CardToPlace.type == EntityType.Monster)
@@ -216,8 +218,8 @@ namespace Cores
                     else await SpawnSystem.Main.Spawn(CardToPlace.id, CardToPlace.type, CurrentPosition, false);
                     // The card is marked as used and starts recharging only after the spawn has
                     // completed.
-                    CardPanel.Main.OnPlace(CardToPlace);
-                    CardToPlace.StartCharge();
+                    CardPanel.Main.OnPlace(card);
+                    card.StartCharge();
                     break;
                 case Mode.Move:
                     EntityToMove.Teleport(CurrentPosition);
@@ -232,8 +234,8 @@ namespace Cores
             }
 
             // Runs after the switch, because every branch still reads the stored card, entity or
-            // spell.
-            ClearData();
+            // spell; skipped when a new action started during the awaited spawn.
+            if (!InProgress) ClearData();
         }
 
         /// <summary>
