@@ -20,7 +20,7 @@ namespace Cores
         /// Far-off point the moving entity is parked at while its preview follows the mouse, so it
         /// does not collide with the preview or block the spot.
         /// </summary>
-        private static readonly Vector2 RaDao = new Vector2(1000, 1000);
+        private static readonly Vector2 ParkedPosition = new Vector2(1000, 1000);
         public Indicator indicator;
 
         public bool InProgress { get; private set; }
@@ -151,7 +151,7 @@ namespace Cores
 
             // Must follow the preview setup, which reads the entity's ID; the real entity is then
             // moved out of the way until finish or cancel.
-            EntityToMove.Teleport(RaDao);
+            EntityToMove.Teleport(ParkedPosition);
 
             UIManager.Main.tipView.Show(UX.TipContext.ChoosePlaceToMove);
 
@@ -211,11 +211,8 @@ namespace Cores
                 case Mode.Place:
                     // Kept apart, as a new action may start while the spawn is awaited.
                     var card = CardToPlace;
-                    // Only the last argument of the spawn call differs by type; it is true only
-                    // for monsters.
-                    if (CardToPlace.type == EntityType.Monster)
-                        await SpawnSystem.Main.Spawn(CardToPlace.id, CardToPlace.type, CurrentPosition, true);
-                    else await SpawnSystem.Main.Spawn(CardToPlace.id, CardToPlace.type, CurrentPosition, false);
+                    // Only a monster card spawns an enemy.
+                    await SpawnSystem.Main.Spawn(card.id, card.type, CurrentPosition, card.type == EntityType.Monster);
                     // The card is marked as used and starts recharging only after the spawn has
                     // completed.
                     CardPanel.Main.OnPlace(card);
