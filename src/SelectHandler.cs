@@ -47,16 +47,16 @@ namespace Cores
         {
             // Collects every descendant depth-first, so clicks on any nested child of the root are
             // counted as focus UI.
-            IEnumerable<Transform> GetAllChild(Transform _t)
+            IEnumerable<Transform> GetAllChild(Transform parent)
             {
-                var childs = new List<Transform>();
+                var children = new List<Transform>();
 
-                foreach (var t in _t)
+                foreach (Transform t in parent)
                 {
-                    childs.Add(t as Transform);
-                    if ((t as Transform).childCount > 0) childs.AddRange(GetAllChild(t as Transform));
+                    children.Add(t);
+                    if (t.childCount > 0) children.AddRange(GetAllChild(t));
                 }
-                return childs;
+                return children;
             }
             FocusUIs.Add(root);
             FocusUIs.AddRange(GetAllChild(root));
@@ -183,19 +183,19 @@ namespace Cores
 
         public void ShowAttackRange(string id, Transform attach, Vector2 offset)
         {
-            var con = CardsConfig.GetCard(id);
-            if (con is ICanAttack)
+            var config = CardsConfig.GetCard(id);
+            if (config is ICanAttack)
             {
-                attackRangeIndicator.Show(con.atkRange.y, attach, offset);
+                attackRangeIndicator.Show(config.atkRange.y, attach, offset);
                 // The minimum ring is shown only for a minimum range above zero.
-                if (con.atkRange.x > 0)
+                if (config.atkRange.x > 0)
                 {
-                    attackMinRangeIndicator.Show(con.atkRange.x, attach, offset);
+                    attackMinRangeIndicator.Show(config.atkRange.x, attach, offset);
                 }
             }
-            else if (con is Config_TrapCard)
+            else if (config is Config_TrapCard)
             {
-                attackRangeIndicator.Show(con.seekRange, attach, offset);
+                attackRangeIndicator.Show(config.seekRange, attach, offset);
             }
         }
 
@@ -211,7 +211,7 @@ namespace Cores
         /// </summary>
         private Transform GetShowSignal()
         {
-            if (selectedSignals.Any() is var any && any)
+            if (selectedSignals.Any())
             {
                 var first = selectedSignals.First();
                 selectedSignals.Remove(first);
@@ -225,26 +225,26 @@ namespace Cores
 
         private void ShowSignal(Entities.Entity target)
         {
-            var sh = GetShowSignal();
+            var signal = GetShowSignal();
 
             // Add throws if the same entity is selected twice without being unselected.
-            ShowingSignals.Add(target, sh);
-            sh.gameObject.SetActive(true);
-            sh.SetParent(target.transform);
-            sh.localPosition = target.shadow.localPosition;
+            ShowingSignals.Add(target, signal);
+            signal.gameObject.SetActive(true);
+            signal.SetParent(target.transform);
+            signal.localPosition = target.shadow.localPosition;
             // Sized a little larger than the shadow so the marker shows around it.
-            sh.localScale = target.shadow.localScale + new Vector3(0.1f, 0.1f);
+            signal.localScale = target.shadow.localScale + new Vector3(0.1f, 0.1f);
         }
 
         private void HideSignal(Entities.Entity target)
         {
-            var sh = ShowingSignals[target];
+            var signal = ShowingSignals[target];
             ShowingSignals.Remove(target);
-            sh.gameObject.SetActive(false);
+            signal.gameObject.SetActive(false);
             // Reparented back to the handler so the marker survives when its former entity is
             // destroyed.
-            sh.transform.SetParent(transform);
-            selectedSignals.Add(sh);
+            signal.SetParent(transform);
+            selectedSignals.Add(signal);
         }
 
         private bool ClickedUI => EventSystem.current.IsPointerOverGameObject();
