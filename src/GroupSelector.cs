@@ -136,7 +136,7 @@ namespace Cores
         void DrawSelectionRectangle()
         {
             Vector3[] corners = GetRectangleCorners(startMousePosition, currentMousePosition);
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < corners.Length; i++)
             {
                 lineRenderer.SetPosition(i, corners[i]);
             }
@@ -177,7 +177,7 @@ namespace Cores
             var end = lineRenderer.GetPosition(2);
 
             collider.offset = (start + end) / 2;
-            collider.size = new Vector2(Mathf.Abs(end.x - start.x), Mathf.Abs(end.y - start.y));;
+            collider.size = new Vector2(Mathf.Abs(end.x - start.x), Mathf.Abs(end.y - start.y));
         }
 
         /// <summary>
